@@ -58,6 +58,17 @@ namespace Launcher.Tests
         }
 
         [Fact]
+        public void StartsTheStandInInTheNewestVersionFolder()
+        {
+            PutStandIn("v1.2");
+            PutStandIn("v1.10");
+            PutStandIn("v1.9.5");
+            string exe = PutStandIn("v2.0");
+
+            Assert.Equal("Welbeno stand-in: " + exe + " args: []", RunLauncher(""));
+        }
+
+        [Fact]
         public void NoPowerHandsTheStartedProgramExplorerExe()
         {
             string exe = PutStandIn("");

@@ -51,15 +51,14 @@ namespace CommonHelper.SingleClass
             bool result = false;
             try
             {
-                // Segments are compared numerically, so "v2.10" vs "v2.9" gives true. A leading
-                // "v1" segment is not a number and becomes 0, so only the parts after the first
-                // dot decide.
-                string[] array = ver1.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
-                string[] array2 = ver2.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
+                // The leading "v" is dropped and segments are compared numerically, so "v2.10" vs
+                // "v2.9" gives true.
+                string[] array = ver1.TrimStart('v').Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
+                string[] array2 = ver2.TrimStart('v').Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
 
-                // Segments are walked in ver2's length. Extra segments in either string are never
-                // compared, and equal strings give false.
-                for (int i = 0; i < array2.Length; i++)
+                // Segments are walked in the longer length. Where ver2 has run out and all before
+                // were equal, ver1 is greater; equal strings give false.
+                for (int i = 0; i < Math.Max(array.Length, array2.Length); i++)
                 {
                     //前面的版本号段数不足时跳过
                     if (array.Length <= i)
@@ -67,12 +66,12 @@ namespace CommonHelper.SingleClass
                         continue;
                     }
                     //如果后面的版本号大于前面的，则认为前面的不大于后面的
-                    if (ToInt(array2[i]) > ToInt(array[i]))
+                    if (array2.Length > i && ToInt(array2[i]) > ToInt(array[i]))
                     {
                         break;
                     }
                     //相等时比较下一段
-                    if (ToInt(array2[i]) >= ToInt(array[i]))
+                    if (array2.Length > i && ToInt(array2[i]) >= ToInt(array[i]))
                     {
                         continue;
                     }
@@ -137,7 +136,7 @@ namespace CommonHelper.SingleClass
             for (int i = 0; i < directories.Length; i++)
             {
                 string fileName = directories[i];
-                str = fileName.Substring(fileName.LastIndexOf('\\') + 1);
+                str = fileName.Substring(fileName.LastIndexOf(Path.DirectorySeparatorChar) + 1);
                 // Accepts names such as "v1.2" or "v1.2.3". At least one dot is required, so "v1"
                 // is ignored.
                 if (Regex.IsMatch(str, @"^v((\d)+\.)+(\d)+$"))
