@@ -145,8 +145,9 @@ namespace Launcher
             processStartInfo.FileName = (string)parameter;
             if (admin)
             {
-                // Fixed argument passed when admin is true.
-                processStartInfo.Arguments = "explorer.exe";
+                // The "runas" restart of the launcher gets "nopower" back; the started program gets
+                // the fixed argument "explorer.exe".
+                processStartInfo.Arguments = cmd == "runas" ? "nopower" : "explorer.exe";
             }
             // "runas" requests elevation. An empty verb starts the file normally.
             processStartInfo.Verb = cmd;

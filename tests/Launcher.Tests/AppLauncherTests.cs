@@ -74,6 +74,18 @@ namespace Launcher.Tests
             string exe = PutStandIn("");
 
             Assert.Equal("Welbeno stand-in: " + exe + " args: [explorer.exe]", RunLauncher("NoPower"));
+
+            // The "runas" restart must hand the elevated launcher what keeps nopower. A script
+            // takes the restarted launcher's place and writes down its arguments.
+            string script = Path.Combine(root, "restart.sh");
+            File.WriteAllText(script, "#!/bin/sh\necho \"$@\" > \"$0.tmp\" && mv \"$0.tmp\" \"$0.args\"\n");
+            Process.Start("chmod", "+x " + script).WaitForExit();
+            Type.GetType("Launcher.AppLauncher, Launcher").GetMethod("StartProcess").Invoke(null, new object[] { script, true, "runas" });
+            for (int i = 0; i < 100 && !File.Exists(script + ".args"); i++)
+            {
+                System.Threading.Thread.Sleep(100);
+            }
+            Assert.Equal("Welbeno stand-in: " + exe + " args: [explorer.exe]", RunLauncher(File.ReadAllText(script + ".args").Trim()));
         }
 
         [Fact]
