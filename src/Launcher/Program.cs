@@ -36,7 +36,7 @@ namespace Launcher
                 }
                 // True here means the process runs on NT 6+ without the Administrators role. It
                 // then restarts itself with "runas", which asks for elevation.
-                if (IsAdministrator())
+                if (NeedsElevation())
                 {
                     StartProcess(Application.ExecutablePath, RunAdmin, "runas");
                 }
@@ -122,7 +122,7 @@ namespace Launcher
             return str;
         }
 
-        public static bool IsAdministrator()
+        public static bool NeedsElevation()
         {
             if (Environment.OSVersion.Platform == PlatformID.Win32NT
                 && Environment.OSVersion.Version.Major >= 6)
@@ -131,7 +131,7 @@ namespace Launcher
 
                 WindowsPrincipal windowsPrincipal = new WindowsPrincipal(current);
                 // Returns true only when the process is not in the Administrators role.
-                return windowsPrincipal.IsInRole(WindowsBuiltInRole.Administrator) ? false : true;
+                return !windowsPrincipal.IsInRole(WindowsBuiltInRole.Administrator);
             }
             else
             {
