@@ -17,12 +17,12 @@ namespace Launcher
         [STAThread]
         static void Main(string[] args)
         {
-            bool RunAdmin = false;
+            bool noPower = false;
             // Any first argument containing "nopower" (any case) makes started processes receive
             // "explorer.exe" as their argument.
             if (args.Length > 0 && args[0].ToLower().Contains("nopower"))
             {
-                RunAdmin = true;
+                noPower = true;
             }
 
             try
@@ -38,7 +38,7 @@ namespace Launcher
                 // then restarts itself with "runas", which asks for elevation.
                 if (NeedsElevation())
                 {
-                    StartProcess(Application.ExecutablePath, RunAdmin, "runas");
+                    StartProcess(Application.ExecutablePath, noPower, "runas");
                 }
                 else
                 {
@@ -82,7 +82,7 @@ namespace Launcher
                     {
                         return;
                     }
-                    StartProcess(filePathWelbenoChajian, RunAdmin, "");
+                    StartProcess(filePathWelbenoChajian, noPower, "");
 
                     Thread.Sleep(3000);
                 }
@@ -139,18 +139,18 @@ namespace Launcher
             }
         }
 
-        public static void StartProcess(object parameter, bool admin, string cmd = "")
+        public static void StartProcess(string fileName, bool noPower, string verb = "")
         {
             ProcessStartInfo processStartInfo = new ProcessStartInfo();
-            processStartInfo.FileName = (string)parameter;
-            if (admin)
+            processStartInfo.FileName = fileName;
+            if (noPower)
             {
                 // The "runas" restart of the launcher gets "nopower" back; the started program gets
                 // the fixed argument "explorer.exe".
-                processStartInfo.Arguments = cmd == "runas" ? "nopower" : "explorer.exe";
+                processStartInfo.Arguments = verb == "runas" ? "nopower" : "explorer.exe";
             }
             // "runas" requests elevation. An empty verb starts the file normally.
-            processStartInfo.Verb = cmd;
+            processStartInfo.Verb = verb;
             Process.Start(processStartInfo);
         }
     }
