@@ -31,8 +31,7 @@ namespace CommonHelper.SingleClass
             }
             else
             {
-                bool flag = int.TryParse(str, out result);
-                if (!flag)
+                if (!int.TryParse(str, out result))
                 {
                     result = _default;
                 }
@@ -153,7 +152,6 @@ namespace CommonHelper.SingleClass
         /// </summary>
         public static bool GetStartExe(ref string filePathWelbenoChajian, string str)
         {
-            bool result;
             string[] files = Directory.GetFiles(str, "*.exe");
             foreach (string a in files)
             {
@@ -166,17 +164,15 @@ namespace CommonHelper.SingleClass
                     // Native executables or files that cannot be loaded throw and are skipped.
                     if (string.Equals(Assembly.LoadFile(a).GetName().Name, "Welbeno", StringComparison.CurrentCultureIgnoreCase))
                     {
-                        result = (true);
                         filePathWelbenoChajian = a;
-                        return result;
+                        return true;
                     }
                 }
                 catch
                 {
                 }
             }
-            result = (false);
-            return result;
+            return false;
         }
     }
 }
