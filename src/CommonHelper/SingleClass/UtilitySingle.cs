@@ -134,8 +134,8 @@ namespace CommonHelper.SingleClass
             List<string> list = new List<string>();
             for (int i = 0; i < directories.Length; i++)
             {
-                string fileName = directories[i];
-                str = fileName.Substring(fileName.LastIndexOf(Path.DirectorySeparatorChar) + 1);
+                string directory = directories[i];
+                str = directory.Substring(directory.LastIndexOf(Path.DirectorySeparatorChar) + 1);
                 // Accepts names such as "v1.2" or "v1.2.3". At least one dot is required, so "v1"
                 // is ignored.
                 if (Regex.IsMatch(str, @"^v((\d)+\.)+(\d)+$"))
